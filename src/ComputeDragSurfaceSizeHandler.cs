@@ -1,0 +1,7 @@
+namespace Gdk {
+
+	using System;
+
+	public delegate void ComputeDragSurfaceSizeHandler(object o, ComputeDragSurfaceSizeArgs args);
+
+}

@@ -1,0 +1,7 @@
+namespace Gdk {
+
+	using System;
+
+	public delegate void ContentSerializeFunc(Gdk.ContentSerializer serializer);
+
+}

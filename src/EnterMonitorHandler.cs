@@ -1,0 +1,7 @@
+namespace Gdk {
+
+	using System;
+
+	public delegate void EnterMonitorHandler(object o, EnterMonitorArgs args);
+
+}

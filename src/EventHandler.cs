@@ -1,0 +1,7 @@
+namespace Gdk {
+
+	using System;
+
+	public delegate void EventHandler(object o, EventArgs args);
+
+}

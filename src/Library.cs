@@ -1,0 +1,10 @@
+namespace Gdk {
+
+	/// <summary>
+	/// The native libraries that the bindings load their functions from.
+	/// </summary>
+	internal enum Library {
+		Gdk,
+		Gio,
+	}
+}

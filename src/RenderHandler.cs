@@ -1,0 +1,7 @@
+namespace Gdk {
+
+	using System;
+
+	public delegate void RenderHandler(object o, RenderArgs args);
+
+}

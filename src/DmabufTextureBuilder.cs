@@ -184,14 +184,14 @@ namespace Gdk
 	}
 
 	/// <summary>
-	/// The getter always wraps the returned pointer, even a null one, so a caller gets a Region
-	/// object whether or not a region was set.
+	/// The getter wraps the returned pointer; when no region was set, it is null and so is the
+	/// result.
 	/// </summary>
 	[GLib.Property ("update-region")]
 	public Cairo.Region UpdateRegion {
 		get  {
 			IntPtr raw_ret = gdk_dmabuf_texture_builder_get_update_region(Handle);
-			Cairo.Region ret = new Cairo.Region (raw_ret);
+			Cairo.Region ret = raw_ret == IntPtr.Zero ? null : new Cairo.Region (raw_ret);
 			return ret;
 		}
 		set {

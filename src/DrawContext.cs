@@ -48,12 +48,14 @@ namespace Gdk {
 		}
 
 		/// <summary>
-		/// A new Cairo.Region wrapper is built around the returned pointer on every read.
+		/// A new Cairo.Region wrapper is built around the returned pointer on every read; outside a
+		/// frame the pointer is null and so is the result.
 		/// </summary>
 		[Obsolete]
 		public Cairo.Region FrameRegion { 
 			get {
-				return new Cairo.Region (gdk_draw_context_get_frame_region (Handle));
+				IntPtr raw_ret = gdk_draw_context_get_frame_region (Handle);
+				return raw_ret == IntPtr.Zero ? null : new Cairo.Region (raw_ret);
 			}
 		}
 

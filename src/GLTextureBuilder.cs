@@ -121,9 +121,8 @@ namespace Gdk {
 		public Cairo.Region UpdateRegion {
 			get {
 				IntPtr raw_ret = gdk_gl_texture_builder_get_update_region(Handle);
-				// A new managed wrapper is built on every read, even when the native pointer is
-				// zero.
-				Cairo.Region ret = new Cairo.Region(raw_ret);
+				// A new managed wrapper is built on every read; a null pointer gives null.
+				Cairo.Region ret = raw_ret == IntPtr.Zero ? null : new Cairo.Region(raw_ret);
 				return ret;
 			}
 			set {

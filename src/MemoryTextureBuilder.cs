@@ -194,9 +194,8 @@ namespace Gdk {
 		public Cairo.Region UpdateRegion {
 			get  {
 				IntPtr raw_ret = gdk_memory_texture_builder_get_update_region(Handle);
-				// Wrapped without a null check, so an unset update region yields a Region around a
-				// zero handle.
-				Cairo.Region ret = new Cairo.Region(raw_ret);
+				// An unset update region is a null pointer, which gives null.
+				Cairo.Region ret = raw_ret == IntPtr.Zero ? null : new Cairo.Region(raw_ret);
 				return ret;
 			} 
 			set {

@@ -12,9 +12,16 @@ namespace Gdk {
 
 		static d_gdk_content_deserialize_async gdk_content_deserialize_async = FuncLoader.LoadFunction<d_gdk_content_deserialize_async>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gdk), "gdk_content_deserialize_async"));
 
+		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
+		delegate IntPtr d_g_intern_string([MarshalAs (UnmanagedType.LPUTF8Str)] string str);
+
+		static d_g_intern_string g_intern_string = FuncLoader.LoadFunction<d_g_intern_string>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gio), "g_intern_string"));
+
 		public static void DeserializeAsync(GLib.InputStream stream, string mime_type, GLib.GType type, int io_priority, GLib.Cancellable cancellable, GLib.AsyncReadyCallback cb) 
 		{
-			IntPtr native_mime_type = GLib.Marshaller.StringToPtrGStrdup (mime_type);
+			// GDK keeps the MIME type pointer for the whole operation, so it gets an interned
+			// string, which is never freed.
+			IntPtr native_mime_type = g_intern_string (mime_type);
 			GLibSharp.AsyncReadyCallbackWrapper cbWrapper = new GLibSharp.AsyncReadyCallbackWrapper (cb);
 			// Keeps the managed callback alive until native code invokes it once; otherwise it
 			// could be collected while the operation is pending.
@@ -22,9 +29,6 @@ namespace Gdk {
 			// A null stream or cancellable is passed as a zero handle. User data is always zero
 			// because the callback wrapper carries its own state.
 			gdk_content_deserialize_async(stream == null ? IntPtr.Zero : ((stream) as GLib.Object).Handle, native_mime_type, type.Val, io_priority, cancellable == null ? IntPtr.Zero : ((cancellable) as GLib.Object).Handle, cbWrapper.NativeDelegate, IntPtr.Zero);
-			// The MIME string copy is freed right after the call returns, so the native side must
-			// copy the string if it needs it later.
-			GLib.Marshaller.Free (native_mime_type);
 		}
 
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
@@ -34,9 +38,10 @@ namespace Gdk {
 
 		public static bool DeserializeFinish(GLib.IAsyncResult result, out GLib.Value value) 
 		{
-			// Scratch space for the native GValue out-parameter; it is freed once the value has
-			// been copied into a managed struct.
+			// Scratch space for the native GValue out-parameter, zeroed as GDK expects an unset
+			// value; it is freed once the value has been copied into a managed struct.
 			IntPtr native_value = System.Runtime.InteropServices.Marshal.AllocHGlobal (System.Runtime.InteropServices.Marshal.SizeOf<GLib.Value> ());
+			Marshal.StructureToPtr (new GLib.Value (), native_value, false);
 			IntPtr error = IntPtr.Zero;
 			// The result may be a native GLib object or an adapter over an interface
 			// implementation; both expose a handle.
@@ -110,14 +115,14 @@ namespace Gdk {
 
 		public static void SerializeAsync(GLib.OutputStream stream, string mime_type, GLib.Value value, int io_priority, GLib.Cancellable cancellable, GLib.AsyncReadyCallback cb) 
 		{
-			IntPtr native_mime_type = GLib.Marshaller.StringToPtrGStrdup (mime_type);
+			// Interned, as in DeserializeAsync.
+			IntPtr native_mime_type = g_intern_string (mime_type);
 			// The value is copied into unmanaged memory for the call and freed as soon as the call
 			// returns.
 			IntPtr native_value = GLib.Marshaller.StructureToPtrAlloc (value);
 			GLibSharp.AsyncReadyCallbackWrapper cbWrapper = new GLibSharp.AsyncReadyCallbackWrapper (cb);
 			cbWrapper.PersistUntilCalled ();
 			gdk_content_serialize_async(stream == null ? IntPtr.Zero : ((stream) as GLib.Object).Handle, native_mime_type, native_value, io_priority, cancellable == null ? IntPtr.Zero : ((cancellable) as GLib.Object).Handle, cbWrapper.NativeDelegate, IntPtr.Zero);
-			GLib.Marshaller.Free (native_mime_type);
 			Marshal.FreeHGlobal (native_value);
 		}
 

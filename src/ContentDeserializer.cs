@@ -117,9 +117,13 @@ namespace Gdk {
 			get {
 				IntPtr raw_ret = gdk_content_deserializer_get_value(Handle);
 				// A zero pointer yields a default Value; otherwise the native GValue is copied by
-				// value, so changes to the copy do not reach native code.
+				// value, so changes to the copy do not reach native code: set the result instead.
 				GLib.Value ret = raw_ret == IntPtr.Zero ? new GLib.Value () : (GLib.Value) System.Runtime.InteropServices.Marshal.PtrToStructure (raw_ret, typeof (GLib.Value));
 				return ret;
+			}
+			set {
+				// The native GValue, still empty, takes over what the managed value holds.
+				System.Runtime.InteropServices.Marshal.StructureToPtr (value, gdk_content_deserializer_get_value (Handle), false);
 			}
 		}
 

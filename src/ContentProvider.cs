@@ -453,10 +453,11 @@ namespace Gdk {
 			GetValueNativeDelegate unmanaged = class_abi.BaseOverride<GetValueNativeDelegate>(this.LookupGType(), "get_value");
 			if (unmanaged == null) throw new InvalidOperationException("No base method to invoke");
 
-			// Native code fills a GValue in this unmanaged buffer, which is copied into a managed
-			// struct and then freed; any error the base call sets is not turned into an exception
-			// here.
+			// Native code fills a GValue in this unmanaged buffer, zeroed first, which is copied
+			// into a managed struct and then freed; any error the base call sets is not turned into
+			// an exception here.
 			IntPtr value_o = Marshal.AllocHGlobal (Marshal.SizeOf<GLib.Value> ());
+			Marshal.StructureToPtr (new GLib.Value (), value_o, false);
 			IntPtr error = IntPtr.Zero;
 			bool __result = unmanaged (this.Handle, value_o, out error);
 			value = value_o == IntPtr.Zero ? default(GLib.Value) : (GLib.Value) Marshal.PtrToStructure (value_o, typeof(GLib.Value));

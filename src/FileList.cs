@@ -27,14 +27,13 @@ namespace Gdk {
 		public FileList(IntPtr raw) : base(raw) {}
 
 		/// <summary>
-		/// A null file becomes a null pointer. Otherwise the handle comes from the GLib.Object or,
-		/// failing that, from the FileAdapter; any other IFile throws NullReferenceException.
+		/// The files are passed as a native array of their handles; a null array becomes a null
+		/// pointer with no files.
 		/// </summary>
-		public FileList (GLib.IFile files, ulong n_files) 
+		public FileList (GLib.IFile[] files) 
 		{
-			// n_files is cast to UIntPtr; on a 32-bit process a value above uint.MaxValue throws
-			// OverflowException only in a checked context, otherwise it is truncated.
-			Raw = gdk_file_list_new_from_array(files == null ? IntPtr.Zero : (files is GLib.Object) ? (files as GLib.Object).Handle : (files as GLib.FileAdapter).Handle, (UIntPtr) n_files);
+			IntPtr[] handles = files == null ? null : Array.ConvertAll (files, file => file.Handle);
+			Raw = gdk_file_list_new_from_array(handles, (UIntPtr) (handles == null ? 0 : handles.Length));
 		}
 
 		public FileList (GLib.SList files) 
@@ -67,7 +66,7 @@ namespace Gdk {
 		static d_gdk_file_list_get_type gdk_file_list_get_type = FuncLoader.LoadFunction<d_gdk_file_list_get_type>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gdk), "gdk_file_list_get_type"));
 
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]
-		delegate IntPtr d_gdk_file_list_new_from_array(IntPtr files, UIntPtr n_files);
+		delegate IntPtr d_gdk_file_list_new_from_array(IntPtr[] files, UIntPtr n_files);
 		static d_gdk_file_list_new_from_array gdk_file_list_new_from_array = FuncLoader.LoadFunction<d_gdk_file_list_new_from_array>(FuncLoader.GetProcAddress(GLibrary.Load(Library.Gdk), "gdk_file_list_new_from_array"));
 
 		[UnmanagedFunctionPointer (CallingConvention.Cdecl)]

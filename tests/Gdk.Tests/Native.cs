@@ -14,6 +14,7 @@ namespace Gdk.Tests {
 	static class Native {
 		const string Gtk = "libgtk-4.so.1";
 		const string GL = "libGL.so.1";
+		const string Gio = "libgio-2.0.so.0";
 
 		[DllImport (Gtk)] static extern void gtk_init ();
 		[DllImport (Gtk)] static extern IntPtr gdk_display_get_default ();
@@ -25,6 +26,16 @@ namespace Gdk.Tests {
 		[DllImport (GL)] static extern void glBindTexture (uint target, uint texture);
 		[DllImport (GL)] static extern void glTexImage2D (uint target, int level, int internalformat, int width, int height, int border, uint format, uint type, byte[] pixels);
 		[DllImport (GL)] static extern void glFinish ();
+		[DllImport (Gtk)] static extern IntPtr gdk_content_formats_to_string (IntPtr formats);
+		[DllImport (Gtk)] public static extern IntPtr gdk_content_formats_new (string[] mime_types, uint n_mime_types);
+		[DllImport (Gtk)] static extern IntPtr gdk_display_get_clipboard (IntPtr display);
+		[DllImport (Gtk)] static extern void gdk_clipboard_set_content (IntPtr clipboard, IntPtr provider);
+		[DllImport (Gio)] static extern IntPtr g_memory_output_stream_new_resizable ();
+		[DllImport (Gio)] static extern IntPtr g_memory_output_stream_get_data (IntPtr stream);
+		[DllImport (Gio)] static extern UIntPtr g_memory_output_stream_get_data_size (IntPtr stream);
+		[DllImport (Gio)] static extern IntPtr g_memory_input_stream_new_from_bytes (IntPtr bytes);
+		[DllImport (Gio)] static extern uint g_quark_from_string (string domain);
+		[DllImport (Gio)] public static extern IntPtr g_error_new_literal (uint domain, int code, string message);
 		[DllImport ("libc", SetLastError = true)] static extern int memfd_create (string name, uint flags);
 		[DllImport ("libc", SetLastError = true)] static extern IntPtr write (int fd, byte[] buf, UIntPtr count);
 
@@ -41,6 +52,63 @@ namespace Gdk.Tests {
 				}
 				return display;
 			}
+		}
+
+		/// <summary>
+		/// Iterates the default main context until done() holds, for at most ten seconds.
+		/// </summary>
+		public static void Wait (Func<bool> done)
+		{
+			var until = DateTime.UtcNow.AddSeconds (10);
+			while (!done () && DateTime.UtcNow < until)
+				GLib.MainContext.Iteration (false);
+			Assert.True (done ());
+		}
+
+		/// <summary>
+		/// Allocates and frees a string as long as text, so that memory a call freed too early is
+		/// overwritten before the main loop runs on.
+		/// </summary>
+		public static void Reuse (string text)
+		{
+			GLib.Marshaller.Free (GLib.Marshaller.StringToPtrGStrdup (new string ('#', text.Length)));
+		}
+
+		public static GLib.OutputStream MemoryOutput ()
+		{
+			return GLib.Object.GetObject (g_memory_output_stream_new_resizable (), true) as GLib.OutputStream;
+		}
+
+		/// <summary>
+		/// What was written to a MemoryOutput stream, as UTF-8 text.
+		/// </summary>
+		public static string Written (GLib.OutputStream stream)
+		{
+			return Marshal.PtrToStringUTF8 (g_memory_output_stream_get_data (stream.Handle), (int) g_memory_output_stream_get_data_size (stream.Handle));
+		}
+
+		public static GLib.InputStream MemoryInput (string text)
+		{
+			var bytes = new GLib.Bytes (System.Text.Encoding.UTF8.GetBytes (text));
+			return GLib.Object.GetObject (g_memory_input_stream_new_from_bytes (bytes.Handle), true) as GLib.InputStream;
+		}
+
+		public static IntPtr Error (string message)
+		{
+			return g_error_new_literal (g_quark_from_string ("gdk-tests"), 1, message);
+		}
+
+		public static string ToString (ContentFormats formats)
+		{
+			return GLib.Marshaller.PtrToStringGFree (gdk_content_formats_to_string (formats.Handle));
+		}
+
+		/// <summary>
+		/// Makes the provider the display clipboard's content, or clears it for null.
+		/// </summary>
+		public static void SetClipboard (ContentProvider provider)
+		{
+			gdk_clipboard_set_content (gdk_display_get_clipboard (Display.Handle), provider == null ? IntPtr.Zero : provider.Handle);
 		}
 
 		/// <summary>

@@ -42,5 +42,10 @@ namespace Gdk
 
 		public DragSurfaceSize(IntPtr raw) : base(raw) {}
 
+		/// <summary>
+		/// Signal marshalling builds the size argument from the GValue that holds its pointer.
+		/// </summary>
+		public DragSurfaceSize(GLib.Value val) : base((IntPtr) val) {}
+
 	}
 }

@@ -237,9 +237,10 @@ namespace Gdk {
 		private void InternalEnterMonitor (Gdk.Monitor monitor)
 		{
 			GLib.Value ret = GLib.Value.Empty;
-			// The capacity of 2 holds the instance plus one signal parameter. The parameters are
+			// The capacity of 2 holds the instance plus one signal parameter; it is a uint, since an
+			// int binds to the (IntPtr) constructor, which wraps a pointer. The parameters are
 			// appended in the order the signal declares them.
-			GLib.ValueArray inst_and_params = new GLib.ValueArray (2);
+			GLib.ValueArray inst_and_params = new GLib.ValueArray ((uint) 2);
 			using (var val0 = new GLib.Value (this)) {
 				inst_and_params.Append (val0);
 				using (var val1 = new GLib.Value(monitor)) {
@@ -300,7 +301,7 @@ namespace Gdk {
 			// The return slot is given the boolean type first so the chained handler can store its
 			// result in it. It is disposed once the value has been read.
 			GLib.Value ret = new GLib.Value (GLib.GType.Boolean);
-			GLib.ValueArray inst_and_params = new GLib.ValueArray (2);
+			GLib.ValueArray inst_and_params = new GLib.ValueArray ((uint) 2);
 			using (var val0 = new GLib.Value (this)) {
 				inst_and_params.Append (val0);
 				using (var val1 = new GLib.Value(evnt)) {
@@ -359,7 +360,7 @@ namespace Gdk {
 		{
 			GLib.Value ret = GLib.Value.Empty;
 			// The capacity of 3 covers the instance, width and height.
-			GLib.ValueArray inst_and_params = new GLib.ValueArray (3);
+			GLib.ValueArray inst_and_params = new GLib.ValueArray ((uint) 3);
 			using (var val0 = new GLib.Value (this)) {
 				inst_and_params.Append (val0);
 				using (var val1 = new GLib.Value(width)) {
@@ -413,7 +414,7 @@ namespace Gdk {
 		private void InternalLeaveMonitor (Gdk.Monitor monitor)
 		{
 			GLib.Value ret = GLib.Value.Empty;
-			GLib.ValueArray inst_and_params = new GLib.ValueArray (2);
+			GLib.ValueArray inst_and_params = new GLib.ValueArray ((uint) 2);
 			using (var val0 = new GLib.Value (this)) {
 				inst_and_params.Append (val0);
 				using (var val1 = new GLib.Value(monitor)) {
@@ -470,7 +471,7 @@ namespace Gdk {
 		private bool InternalRender (IntPtr region)
 		{
 			GLib.Value ret = new GLib.Value (GLib.GType.Boolean);
-			GLib.ValueArray inst_and_params = new GLib.ValueArray (2);
+			GLib.ValueArray inst_and_params = new GLib.ValueArray ((uint) 2);
 			using (var val0 = new GLib.Value (this)) {
 				inst_and_params.Append (val0);
 				using (var val1 = new GLib.Value(region)) {
@@ -560,7 +561,9 @@ namespace Gdk {
 
 		public void Destroy()
 		{
-			gdk_surface_destroy(Handle);
+			// gdk_surface_destroy drops a reference as well: it gets one of its own, so the
+			// wrapper's reference stays for the wrapper to release.
+			gdk_surface_destroy(OwnedHandle);
 		}
 
 		public Gdk.Cursor GetDeviceCursor(Gdk.Device device)

@@ -9,6 +9,11 @@ namespace Gdk {
 	public class ToplevelSize : GLib.Opaque {
 
 		public ToplevelSize(IntPtr raw) : base(raw) {}
+
+		/// <summary>
+		/// Signal marshalling builds the size argument from the GValue that holds its pointer.
+		/// </summary>
+		public ToplevelSize(GLib.Value val) : base((IntPtr) val) {}
 #endregion
 	}
 }

@@ -30,6 +30,16 @@ namespace Gdk.Tests {
 		[DllImport (Gtk)] public static extern IntPtr gdk_content_formats_new (string[] mime_types, uint n_mime_types);
 		[DllImport (Gtk)] static extern IntPtr gdk_display_get_clipboard (IntPtr display);
 		[DllImport (Gtk)] static extern void gdk_clipboard_set_content (IntPtr clipboard, IntPtr provider);
+		[DllImport (Gtk)] static extern IntPtr gdk_toplevel_layout_new ();
+		[DllImport (Gtk)] static extern void gdk_toplevel_present (IntPtr toplevel, IntPtr layout);
+		[DllImport (Gtk)] static extern void gdk_toplevel_size_set_size (IntPtr size, int width, int height);
+		[DllImport (Gtk)] public static extern bool gdk_popup_present (IntPtr popup, int width, int height, IntPtr layout);
+		[DllImport (Gtk)] static extern IntPtr gdk_cursor_new_from_name (string name, IntPtr fallback);
+		[DllImport (Gtk)] static extern IntPtr gdk_display_get_default_seat (IntPtr display);
+		[DllImport (Gtk)] static extern IntPtr gdk_seat_get_pointer (IntPtr seat);
+		[DllImport (Gtk)] static extern IntPtr gdk_drag_begin (IntPtr surface, IntPtr device, IntPtr content, int actions, double dx, double dy);
+		[DllImport (Gtk)] static extern IntPtr gdk_drag_get_drag_surface (IntPtr drag);
+		[DllImport (Gtk)] static extern ulong gdk_x11_surface_get_xid (IntPtr surface);
 		[DllImport (Gio)] static extern IntPtr g_memory_output_stream_new_resizable ();
 		[DllImport (Gio)] static extern IntPtr g_memory_output_stream_get_data (IntPtr stream);
 		[DllImport (Gio)] static extern UIntPtr g_memory_output_stream_get_data_size (IntPtr stream);
@@ -109,6 +119,60 @@ namespace Gdk.Tests {
 		public static void SetClipboard (ContentProvider provider)
 		{
 			gdk_clipboard_set_content (gdk_display_get_clipboard (Display.Handle), provider == null ? IntPtr.Zero : provider.Handle);
+		}
+
+		/// <summary>
+		/// Shows a toplevel at the size given, which the compute-size handler decides, and waits
+		/// until it is mapped at that size.
+		/// </summary>
+		public static void Present (Surface toplevel, int width, int height)
+		{
+			toplevel.AddSignalHandler ("compute-size", new EventHandler<ComputeSizeArgs> ((o, args) => gdk_toplevel_size_set_size (args.Size.Handle, width, height)), typeof (ComputeSizeArgs));
+			gdk_toplevel_present (toplevel.Handle, gdk_toplevel_layout_new ());
+			Wait (() => toplevel.Mapped && toplevel.Width == width && toplevel.Height == height);
+		}
+
+		public static Cursor Cursor (string name)
+		{
+			return GLib.Object.GetObject (gdk_cursor_new_from_name (name, IntPtr.Zero), true) as Cursor;
+		}
+
+		/// <summary>
+		/// The pointer of the display's default seat.
+		/// </summary>
+		public static Device Pointer {
+			get {
+				return GLib.Object.GetObject (gdk_seat_get_pointer (gdk_display_get_default_seat (Display.Handle))) as Device;
+			}
+		}
+
+		/// <summary>
+		/// Begins a copy drag of the provider's content from the surface with the seat's pointer,
+		/// and gives the drag's surface.
+		/// </summary>
+		public static IntPtr DragSurface (Surface surface, ContentProvider content)
+		{
+			IntPtr drag = gdk_drag_begin (surface.Handle, Pointer.Handle, content.Handle, 1, 0, 0);
+			Assert.NotEqual (IntPtr.Zero, drag);
+			return gdk_drag_get_drag_surface (drag);
+		}
+
+		/// <summary>
+		/// The X window of a surface, for xdotool.
+		/// </summary>
+		public static ulong XId (Surface surface)
+		{
+			return gdk_x11_surface_get_xid (surface.Handle);
+		}
+
+		/// <summary>
+		/// Real X input: runs xdotool on the Xvfb display.
+		/// </summary>
+		public static void XDoTool (string arguments)
+		{
+			using var process = System.Diagnostics.Process.Start ("xdotool", arguments);
+			process.WaitForExit ();
+			Assert.Equal (0, process.ExitCode);
 		}
 
 		/// <summary>

@@ -40,6 +40,13 @@ namespace Gdk.Tests {
 		[DllImport (Gtk)] static extern IntPtr gdk_drag_begin (IntPtr surface, IntPtr device, IntPtr content, int actions, double dx, double dy);
 		[DllImport (Gtk)] static extern IntPtr gdk_drag_get_drag_surface (IntPtr drag);
 		[DllImport (Gtk)] static extern ulong gdk_x11_surface_get_xid (IntPtr surface);
+		[DllImport (Gtk)] public static extern int gdk_event_get_event_type (IntPtr evnt);
+		[DllImport (Gtk)] public static extern void gdk_drop_status (IntPtr drop, int actions, int preferred);
+		[DllImport (Gtk)] public static extern void gdk_drop_finish (IntPtr drop, int action);
+		[DllImport (Gtk)] static extern IntPtr gdk_x11_display_get_xdisplay (IntPtr display);
+		[DllImport ("libX11.so.6")] static extern long XInternAtom (IntPtr display, string name, bool only_if_exists);
+		[DllImport ("libX11.so.6")] static extern int XSendEvent (IntPtr display, ulong window, bool propagate, long mask, long[] evnt);
+		[DllImport ("libX11.so.6")] static extern int XFlush (IntPtr display);
 		[DllImport (Gio)] static extern IntPtr g_memory_output_stream_new_resizable ();
 		[DllImport (Gio)] static extern IntPtr g_memory_output_stream_get_data (IntPtr stream);
 		[DllImport (Gio)] static extern UIntPtr g_memory_output_stream_get_data_size (IntPtr stream);
@@ -166,7 +173,25 @@ namespace Gdk.Tests {
 		}
 
 		/// <summary>
-		/// Real X input: runs xdotool on the Xvfb display.
+		/// Sends the surface what a window manager sends when the user closes a window: a
+		/// WM_PROTOCOLS client message naming WM_DELETE_WINDOW.
+		/// </summary>
+		public static void SendDelete (Surface surface)
+		{
+			IntPtr x = gdk_x11_display_get_xdisplay (Display.Handle);
+			var message = new long [24]; // an XClientMessageEvent in an XEvent
+			message [0] = 33; // ClientMessage
+			message [4] = (long) XId (surface);
+			message [5] = XInternAtom (x, "WM_PROTOCOLS", false);
+			message [6] = 32; // format
+			message [7] = XInternAtom (x, "WM_DELETE_WINDOW", false);
+			XSendEvent (x, XId (surface), false, 0, message);
+			XFlush (x);
+		}
+
+		/// <summary>
+		/// Real X input: runs xdotool on the Xvfb display; it closes its connection, and so syncs
+		/// with the server, before it exits.
 		/// </summary>
 		public static void XDoTool (string arguments)
 		{

@@ -50,9 +50,9 @@ namespace Gdk.Tests {
 			toplevel.SetDeviceCursor (pointer, wait);
 			Assert.Equal (wait.Handle, toplevel.GetDeviceCursor (pointer).Handle);
 			// The position is relative to the surface, wherever the surface is.
-			Native.XDoTool ("mousemove --sync 10 10");
+			Native.XDoTool ("mousemove 10 10");
 			toplevel.GetDevicePosition (pointer, out double x1, out double y1, out ModifierType mask);
-			Native.XDoTool ("mousemove --sync 30 25");
+			Native.XDoTool ("mousemove 30 25");
 			toplevel.GetDevicePosition (pointer, out double x2, out double y2, out mask);
 			Assert.Equal ((20.0, 15.0, ModifierType.NoModifierMask), (x2 - x1, y2 - y1, mask));
 
@@ -151,8 +151,8 @@ namespace Gdk.Tests {
 				Assert.Contains ("layout 120x80", seen);
 				surface.QueueRender ();
 				Native.Wait (() => seen.Contains ("render 120x80"));
-				Native.XDoTool ("mousemove --sync 5 5");
-				Native.XDoTool ("mousemove --sync 50 40");
+				Native.XDoTool ("mousemove 5 5");
+				Native.XDoTool ("mousemove 50 40");
 				Native.Wait (() => seen.Contains ("event"));
 
 				Native.XDoTool ($"windowmove {Native.XId (surface)} 5000 5000");
@@ -217,6 +217,12 @@ namespace Gdk.Tests {
 			var dragSurface = GLib.Object.GetObject (drag.Handle) as Surface;
 			Native.Wait (() => dragSurface.Width == 33 && dragSurface.Height == 22);
 			Assert.Contains ("compute-size", asked);
+
+			// A click drops the drag on no target, which ends it and releases its pointer grab for the
+			// tests after this one.
+			Native.XDoTool ("click 1");
+			Native.Wait (() => !dragSurface.Mapped);
+			surface.Destroy ();
 		}
 	}
 }

@@ -198,6 +198,7 @@ namespace Gdk.Tests {
 			context.EndFrame ();
 #pragma warning restore CS0612
 			Assert.False (context.IsInFrame);
+			surface.Destroy ();
 		}
 
 		[Fact]

@@ -41,6 +41,10 @@ namespace Gdk.Tests {
 			Assert.False (toplevel.Mapped);
 			Native.Present (toplevel, 200, 100);
 			Assert.Equal ((1.0, 1), (toplevel.Scale, toplevel.ScaleFactor));
+			int layouts = 0;
+			toplevel.Layout += (o, args) => layouts++;
+			toplevel.RequestLayout ();
+			Native.Wait (() => layouts > 0);
 
 			var crosshair = Native.Cursor ("crosshair");
 			toplevel.Cursor = crosshair;

@@ -47,29 +47,28 @@ static class Example {
 		Content.SerializeFinish (result);
 		Console.WriteLine ($"serialized: {(ulong) g_memory_output_stream_get_data_size (stream.Handle)} bytes");
 
-		// A toplevel shown at 320x200, with one frame drawn through its Cairo context when it renders.
+		// A toplevel shown at 320x200, painted through its Cairo context in the render of its first exposure.
 		var surface = new Surface (display);
-		string size = null;
+		string size = null, drawn = null;
 		surface.Layout += (o, args) => size = $"{args.Width}x{args.Height}";
 		surface.AddSignalHandler ("compute-size", new EventHandler<ComputeSizeArgs> ((o, args) => gdk_toplevel_size_set_size (args.Size.Handle, 320, 200)), typeof (ComputeSizeArgs));
-		gdk_toplevel_present (surface.Handle, gdk_toplevel_layout_new ());
-		Iterate (() => size != null && surface.Mapped);
 #pragma warning disable CS0612
 		var context = surface.CreateCairoContext ();
-		bool drawn = false;
 		surface.Render += (o, args) => {
+			if (args.Region.IsEmpty)
+				return;
 			context.BeginFrame (args.Region);
 			using (var cr = context.CairoCreate ()) {
 				cr.SetSourceRGB (0.2, 0.4, 0.8);
 				cr.Paint ();
 			}
 			context.EndFrame ();
-			drawn = true;
+			drawn = $"{args.Region.Extents.Width}x{args.Region.Extents.Height}";
 		};
 #pragma warning restore CS0612
-		surface.QueueRender ();
-		Iterate (() => drawn);
-		Console.WriteLine ($"surface: {size}, one frame drawn");
+		gdk_toplevel_present (surface.Handle, gdk_toplevel_layout_new ());
+		Iterate (() => size != null && drawn != null);
+		Console.WriteLine ($"surface: {size}, frame drawn over {drawn}");
 		surface.Destroy ();
 	}
 }

@@ -58,7 +58,7 @@ namespace Gdk {
 				IntPtr raw_ret = gdk_color_state_get_oklab();
 				// A zero pointer maps to null; otherwise the wrapper takes its own reference
 				// through Ref, because the getter result is not handed over to the caller.
-				Gdk.ColorState ret = raw_ret == IntPtr.Zero ? null : (Gdk.ColorState) GLib.Opaque.GetOpaque (raw_ret, typeof (Gdk.ColorState), true);
+				Gdk.ColorState ret = raw_ret == IntPtr.Zero ? null : (Gdk.ColorState) GLib.Opaque.GetOpaque (raw_ret, typeof (Gdk.ColorState), false);
 				return ret;
 			}
 		}
@@ -71,7 +71,7 @@ namespace Gdk {
 		public static Gdk.ColorState Oklch {
 			get {
 				IntPtr raw_ret = gdk_color_state_get_oklch();
-				Gdk.ColorState ret = raw_ret == IntPtr.Zero ? null : (Gdk.ColorState) GLib.Opaque.GetOpaque (raw_ret, typeof (Gdk.ColorState), true);
+				Gdk.ColorState ret = raw_ret == IntPtr.Zero ? null : (Gdk.ColorState) GLib.Opaque.GetOpaque (raw_ret, typeof (Gdk.ColorState), false);
 				return ret;
 			}
 		}
@@ -84,7 +84,7 @@ namespace Gdk {
 		public static Gdk.ColorState Rec2100Linear {
 			get {
 				IntPtr raw_ret = gdk_color_state_get_rec2100_linear();
-				Gdk.ColorState ret = raw_ret == IntPtr.Zero ? null : (Gdk.ColorState) GLib.Opaque.GetOpaque (raw_ret, typeof (Gdk.ColorState), true);
+				Gdk.ColorState ret = raw_ret == IntPtr.Zero ? null : (Gdk.ColorState) GLib.Opaque.GetOpaque (raw_ret, typeof (Gdk.ColorState), false);
 				return ret;
 			}
 		}
@@ -97,7 +97,7 @@ namespace Gdk {
 		public static Gdk.ColorState Rec2100Pq {
 			get {
 				IntPtr raw_ret = gdk_color_state_get_rec2100_pq();
-				Gdk.ColorState ret = raw_ret == IntPtr.Zero ? null : (Gdk.ColorState) GLib.Opaque.GetOpaque (raw_ret, typeof (Gdk.ColorState), true);
+				Gdk.ColorState ret = raw_ret == IntPtr.Zero ? null : (Gdk.ColorState) GLib.Opaque.GetOpaque (raw_ret, typeof (Gdk.ColorState), false);
 				return ret;
 			}
 		}
@@ -110,7 +110,7 @@ namespace Gdk {
 		public static Gdk.ColorState Srgb {
 			get {
 				IntPtr raw_ret = gdk_color_state_get_srgb();
-				Gdk.ColorState ret = raw_ret == IntPtr.Zero ? null : (Gdk.ColorState) GLib.Opaque.GetOpaque (raw_ret, typeof (Gdk.ColorState), true);
+				Gdk.ColorState ret = raw_ret == IntPtr.Zero ? null : (Gdk.ColorState) GLib.Opaque.GetOpaque (raw_ret, typeof (Gdk.ColorState), false);
 				return ret;
 			}
 		}
@@ -123,7 +123,7 @@ namespace Gdk {
 		public static Gdk.ColorState SrgbLinear {
 			get {
 				IntPtr raw_ret = gdk_color_state_get_srgb_linear();
-				Gdk.ColorState ret = raw_ret == IntPtr.Zero ? null : (Gdk.ColorState) GLib.Opaque.GetOpaque (raw_ret, typeof (Gdk.ColorState), true);
+				Gdk.ColorState ret = raw_ret == IntPtr.Zero ? null : (Gdk.ColorState) GLib.Opaque.GetOpaque (raw_ret, typeof (Gdk.ColorState), false);
 				return ret;
 			}
 		}

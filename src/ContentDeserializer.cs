@@ -200,9 +200,9 @@ namespace Gdk {
 		public GLib.Object SourceObject {
 			get {
 				IntPtr raw_ret = g_async_result_get_source_object(Handle);
-				// The source object is wrapped through GetObject; ownership of the returned
-				// reference is left to GetObject's default.
-				GLib.Object ret = GLib.Object.GetObject(raw_ret);
+				// The source object is wrapped through GetObject, which takes over the reference
+				// that the native call hands back.
+				GLib.Object ret = GLib.Object.GetObject(raw_ret, true);
 				return ret;
 			}
 		}

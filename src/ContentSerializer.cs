@@ -187,7 +187,7 @@ namespace Gdk {
 
 		public GLib.Object SourceObject {
 			get {
-				return GLib.Object.GetObject (g_async_result_get_source_object(Handle));
+				return GLib.Object.GetObject (g_async_result_get_source_object(Handle), true);
 			}
 		}
 		/// <summary>
